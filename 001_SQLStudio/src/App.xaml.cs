@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SQLStudio
+{
+    public partial class App : Application
+    {
+    }
+}

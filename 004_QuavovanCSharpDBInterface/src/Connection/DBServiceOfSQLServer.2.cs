@@ -1,0 +1,7 @@
+using System.Data.Common;
+using System.Data.SqlClient;
+using Quavovan.CSharp.DBInterface.Elements;
+
+namespace Quavovan.CSharp.DBInterface.Connection
+{
+}
