@@ -13,6 +13,7 @@ namespace Quavovan.CSharp.DBInterface.Connection
     public class DBServiceOfMSAccess : DBService
     {
         string _key = string.Empty;
+        OleDbConnection _conn = null;
         /// <summary>
         /// 数据库服务器类型
         /// </summary>
