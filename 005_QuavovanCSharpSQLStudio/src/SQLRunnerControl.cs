@@ -632,7 +632,7 @@ namespace Quavovan.CSharp.SQLStudio
                     m_listFormatExp.Add(@"[(\r?\n)*(\s*)\bdelete\b]=[\ndelete]"); 
                     m_listFormatExp.Add(@"[(\r?\n)*(\s*)\btruncate\b]=[\ntruncate]"); 
                     m_listFormatExp.Add(@"[( |\t)+\n]=[\n]"); 
-                    m_listFormatExp.Add("[(\\r?\\n)*\\s*go\\s*(\\r?\\n)*]=[\\ngo\\n\\n]");
+                    m_listFormatExp.Add("[(\\r?\\n)*\\s*\\bgo\\b\\s*(\\r?\\n)*]=[\\ngo\\n\\n]");
                 }
                 return m_sqlFormatEngine;
             }

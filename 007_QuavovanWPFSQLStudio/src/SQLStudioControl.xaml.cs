@@ -740,7 +740,7 @@ namespace Quavovan.WPF.SQLStudio
                     m_listFormatExp.Add(@"[( |\t)+\n]=[\n]");
                     // "go" is placed on its own line followed by a blank line. This rule runs
                     // last, after the trailing-space cleanup above it.
-                    m_listFormatExp.Add(@"[(\r?\n)*\s*go\s*(\r?\n)*]=[\ngo\n\n]");
+                    m_listFormatExp.Add(@"[(\r?\n)*\s*\bgo\b\s*(\r?\n)*]=[\ngo\n\n]");
 
                     #endregion
 
