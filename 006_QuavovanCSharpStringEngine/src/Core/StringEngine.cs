@@ -38,11 +38,13 @@ namespace Quavovan.CSharp.StringEngine.Core
         }
 
         /// <summary>
+        /// The replacement for one match: the escapes \n, \t and \r become those characters, then
         /// "{name}" becomes what group "name" matched (empty when it took no part); braces that
         /// name no group stay as written.
         /// </summary>
-        private static string Expand(Match match, Regex pattern, string replacement)
+        public static string Expand(Match match, Regex pattern, string replacement)
         {
+            replacement = replacement.Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\r", "\r");
             return s_regexGroupRef.Replace(replacement, g =>
             {
                 string name = g.Groups["name"].Value;

@@ -44,7 +44,7 @@ namespace Quavovan.CSharp.StringEngine.Schema
                 Rule rule = new Rule();
                 rule.IsProtection = pattern == "#";
                 rule.Pattern = new Regex(rule.IsProtection ? replacement : pattern, options);
-                rule.Replacement = replacement.Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\r", "\r");
+                rule.Replacement = replacement;
                 m_listRules.Add(rule);
             }
         }
