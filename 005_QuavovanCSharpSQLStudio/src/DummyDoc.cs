@@ -10,8 +10,6 @@ namespace Quavovan.CSharp.SQLStudio
 {
 	#region ContentChangedEventHandler 工作表内容改变事件处理
 
-	internal delegate void dContentChanged( object sender, ContentChangedEventArgs e );
-
 	/// <summary>
 	/// Raised only when a document's changed flag flips, and carries the new value and the
 	/// document.

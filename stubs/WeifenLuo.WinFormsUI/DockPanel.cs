@@ -71,6 +71,7 @@ namespace WeifenLuo.WinFormsUI
 
         public event EventHandler ActiveDocumentChanged;
 
+
         public DocumentStyles DocumentStyle { get; set; }
 
         public IDockContent ActiveAutoHideContent { get; set; }
@@ -219,6 +220,15 @@ namespace WeifenLuo.WinFormsUI
         protected virtual string GetPersistString()
         {
             return GetType().ToString();
+        }
+
+        /// <summary>
+        /// A child form laid out at zero size makes Mono's forms map and unmap it until the stack
+        /// overflows (a tab area that is not laid out yet), so it keeps a few pixels.
+        /// </summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            base.SetBoundsCore(x, y, Math.Max(width, 8), Math.Max(height, 8), specified);
         }
 
         internal void RaiseFormClosing(FormClosingEventArgs e)

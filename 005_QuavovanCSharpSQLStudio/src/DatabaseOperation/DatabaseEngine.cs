@@ -33,11 +33,11 @@ namespace Quavovan.CSharp.SQLStudio.DatabaseOperation
         /// <param name="conn">数据库连接</param>
         /// <param name="sql">SQL语句</param>
         /// <param name="ret">执行结果信息</param>
-        public static void TryExcute(DbConnection conn, string sql, out ResultOfSqlCmd ret)
+        public static void TryExcute(DbConnection conn, string sql, out Quavovan.CSharp.SQLStudio.ResultOfSqlCmd ret)
         {
             // A fresh result is created on every call, so on any early exit IsSeccess stays false
             // and Message holds the reason.
-            ret = new ResultOfSqlCmd();
+            ret = new Quavovan.CSharp.SQLStudio.ResultOfSqlCmd();
 
 
             if (conn == null)

@@ -1,23 +1,30 @@
 namespace Quavovan.CSharp.SQLStudio.DatabaseOperation
 {
     /// <summary>
-    /// Holds a database object's name and a flag that marks it as a system object.
+    /// 数据库对象
     /// </summary>
     public class DbElement
     {
+        /// <summary>
+        /// 对象名称
+        /// </summary>
         public string Name
         {
-            get { return m_strName; }
-            set { m_strName = value; }
+            get { return mName; }
+            // Null is stored as an empty string, so Name is never null.
+            set { mName = value ?? string.Empty; }
         }
+        string mName = string.Empty;
+
+        /// <summary>
+        /// 系统标志
+        /// </summary>
         public bool SysFlag
         {
-            get { return m_bSysFlag; }
-            set { m_bSysFlag = value; }
+            get { return mSysFlag; }
+            set { mSysFlag = value; }
         }
-
-        private bool m_bSysFlag = false;
-        private string m_strName = string.Empty;
+        bool mSysFlag = false;
     }
 
     public class DbTable : DbElement
