@@ -43,6 +43,7 @@ namespace ICSharpCode.TextEditor
             m_textBox.AcceptsTab = true;
             m_textBox.AcceptsReturn = true;
             m_textBox.ScrollBars = ScrollBars.Both;
+            m_textBox.HideSelection = false;
             m_textBox.Dock = DockStyle.Fill;
             m_textBox.TextChanged += delegate { m_document.OnChanged(); };
             textAreaPanel.Dock = DockStyle.Fill;

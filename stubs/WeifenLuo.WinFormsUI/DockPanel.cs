@@ -130,8 +130,13 @@ namespace WeifenLuo.WinFormsUI
         /// <summary>Takes the content's tab away; unless hidden, the content leaves Contents.</summary>
         internal void Remove(DockContent content, bool hide)
         {
-            if (content.Page != null && content.Page.Parent is TabControl)
-                ((TabControl)content.Page.Parent).TabPages.Remove(content.Page);
+            TabControl tabs = content.Page == null ? null : content.Page.Parent as TabControl;
+            if (tabs != null)
+            {
+                tabs.TabPages.Remove(content.Page);
+                // Mono selects the next tab without showing its page.
+                if (tabs.SelectedTab != null) tabs.SelectedTab.Show();
+            }
             if (!hide)
             {
                 m_contents.Remove(content);
