@@ -123,7 +123,7 @@ namespace Quavovan.WPF.SQLStudio
                         _cBoxDatabases.Items.Clear();
 
                         //枚举数据库
-                        IList<Quavovan.CSharp.DBInterface.Elements.Element> eles = service.GetDBElements((Quavovan.CSharp.DBInterface.Elements.Database)null, Quavovan.CSharp.DBInterface.Elements.ElementTypes.Database);
+                        IList<Quavovan.CSharp.DBInterface.Elements.Element> eles = service.GetDBElements((Quavovan.CSharp.DBInterface.Elements.Database)null, Quavovan.CSharp.DBInterface.Elements.ElementTypes.eDatabase);
                         foreach (Quavovan.CSharp.DBInterface.Elements.Element ele in eles)
                         {
                             _cBoxDatabases.Items.Add(ele.Name.ToLower());

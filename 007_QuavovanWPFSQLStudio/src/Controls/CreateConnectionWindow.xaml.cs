@@ -115,13 +115,13 @@ namespace Quavovan.WPF.SQLStudio.Controls
             string strError = string.Empty;
             // The combo box order is SQL Server, MySQL, Access; the indices below depend on that
             // order.
-            CSharp.DBInterface.Connection.DbTypes dbType = CSharp.DBInterface.Connection.DbTypes.MSSQL;
+            CSharp.DBInterface.Connection.DbTypes dbType = CSharp.DBInterface.Connection.DbTypes.SQLServer;
             if (_cBoxDBType.SelectedIndex == 0)
-                dbType = CSharp.DBInterface.Connection.DbTypes.MSSQL;
+                dbType = CSharp.DBInterface.Connection.DbTypes.SQLServer;
             else if (_cBoxDBType.SelectedIndex == 1)
                 dbType = CSharp.DBInterface.Connection.DbTypes.MySQL;
             else if (_cBoxDBType.SelectedIndex == 2)
-                dbType = CSharp.DBInterface.Connection.DbTypes.ACCESS;
+                dbType = CSharp.DBInterface.Connection.DbTypes.MSAccess;
             else
             {
                 strError = "请选择数据库类型！";
@@ -139,10 +139,11 @@ namespace Quavovan.WPF.SQLStudio.Controls
 
             string strUser = _tBoxUser.Text;
             // Access connects to a file, so no user name is needed.
-            if (string.IsNullOrEmpty(strUser) && dbType != CSharp.DBInterface.Connection.DbTypes.ACCESS)
+            if (string.IsNullOrEmpty(strUser) && dbType != CSharp.DBInterface.Connection.DbTypes.MSAccess)
             {
                 strError = "请填写登录账户！";
                 _tBoxUser.Focus();
+                goto _exit;
             }
             string strPassword = _tBoxPassword.Password;
 

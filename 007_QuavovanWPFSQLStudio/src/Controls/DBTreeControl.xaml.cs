@@ -41,7 +41,7 @@ namespace Quavovan.WPF.SQLStudio.Controls
         string _defaultPassword;
 
         /// <summary>
-        /// Cache of context menus built lazily by GetContextMenu; only the TableOrViewOrProcFunc
+        /// Cache of context menus built lazily by GetContextMenu; only the eDbElement
         /// key is ever stored, so every object type shares one menu instance.
         /// </summary>
         Dictionary<Quavovan.CSharp.DBInterface.Elements.ElementTypes, ContextMenu> _dicTypeToContextMenu = null;
@@ -184,7 +184,7 @@ namespace Quavovan.WPF.SQLStudio.Controls
 
                 List<CSharp.DBInterface.Elements.Element> listElement =
                     service.GetDBElements(
-                        null, CSharp.DBInterface.Elements.ElementTypes.Database);
+                        null, CSharp.DBInterface.Elements.ElementTypes.eDatabase);
                 foreach (CSharp.DBInterface.Elements.Element ele in listElement)
                 {
                     TreeViewItem item = CreateTreeViewItem(ele);
@@ -228,19 +228,19 @@ namespace Quavovan.WPF.SQLStudio.Controls
             // folder icon.
             switch (element.ElementType)
             {
-                case CSharp.DBInterface.Elements.ElementTypes.Database:
+                case CSharp.DBInterface.Elements.ElementTypes.eDatabase:
                     imagePath = _imageList[1];
                     break;
-                case CSharp.DBInterface.Elements.ElementTypes.Table:
+                case CSharp.DBInterface.Elements.ElementTypes.eTable:
                     imagePath = _imageList[3];
                     break;
-                case CSharp.DBInterface.Elements.ElementTypes.View:
+                case CSharp.DBInterface.Elements.ElementTypes.eView:
                     imagePath = _imageList[4];
                     break;
-                case CSharp.DBInterface.Elements.ElementTypes.Proc:
+                case CSharp.DBInterface.Elements.ElementTypes.eProc:
                     imagePath = _imageList[5];
                     break;
-                case CSharp.DBInterface.Elements.ElementTypes.Func:
+                case CSharp.DBInterface.Elements.ElementTypes.eFunction:
                     imagePath = _imageList[6];
                     break;
                 default:
@@ -267,10 +267,10 @@ namespace Quavovan.WPF.SQLStudio.Controls
 
             // A database node gets four category folders tagged with their element type; their
             // contents load on first expand through temp_Expanded.
-            if (element.ElementType == CSharp.DBInterface.Elements.ElementTypes.Database)
+            if (element.ElementType == CSharp.DBInterface.Elements.ElementTypes.eDatabase)
             {
                 TreeViewItem itemTable = CreateTreeViewItem("表", 2
-                    , CSharp.DBInterface.Elements.ElementTypes.Table);
+                    , CSharp.DBInterface.Elements.ElementTypes.eTable);
                 itemTable.Expanded += temp_Expanded;
                 // Placeholder system group at Items[0]; it also gives the folder an expander arrow
                 // before anything is loaded.
@@ -278,19 +278,19 @@ namespace Quavovan.WPF.SQLStudio.Controls
                 item.Items.Add(itemTable);
 
                 TreeViewItem itemView = CreateTreeViewItem("视图", 2
-                    , CSharp.DBInterface.Elements.ElementTypes.View);
+                    , CSharp.DBInterface.Elements.ElementTypes.eView);
                 itemView.Expanded += temp_Expanded;
                 itemView.Items.Add(CreateTreeViewItem("系统视图"));
                 item.Items.Add(itemView);
 
                 TreeViewItem itemProc = CreateTreeViewItem("存储过程", 2
-                    , CSharp.DBInterface.Elements.ElementTypes.Proc);
+                    , CSharp.DBInterface.Elements.ElementTypes.eProc);
                 itemProc.Expanded += temp_Expanded;
                 itemProc.Items.Add(CreateTreeViewItem("系统存储过程"));
                 item.Items.Add(itemProc);
 
                 TreeViewItem itemFunc = CreateTreeViewItem("函数", 2
-                    , CSharp.DBInterface.Elements.ElementTypes.Func);
+                    , CSharp.DBInterface.Elements.ElementTypes.eFunction);
                 itemFunc.Expanded += temp_Expanded;
                 itemFunc.Items.Add(CreateTreeViewItem("系统函数"));
                 item.Items.Add(itemFunc);
@@ -349,13 +349,13 @@ namespace Quavovan.WPF.SQLStudio.Controls
 
             // Once any menu exists, it is returned for every type, before the type check below is
             // reached.
-            if (_dicTypeToContextMenu.ContainsKey(CSharp.DBInterface.Elements.ElementTypes.TableOrViewOrProcFunc))
-                return _dicTypeToContextMenu[CSharp.DBInterface.Elements.ElementTypes.TableOrViewOrProcFunc];
+            if (_dicTypeToContextMenu.ContainsKey(CSharp.DBInterface.Elements.ElementTypes.eDbElement))
+                return _dicTypeToContextMenu[CSharp.DBInterface.Elements.ElementTypes.eDbElement];
 
             // ElementTypes is treated as bit flags: a type sharing no bit with
-            // TableOrViewOrProcFunc gets no menu.
+            // eDbElement gets no menu.
             if (0 == ((int)dType
-                & (int)CSharp.DBInterface.Elements.ElementTypes.TableOrViewOrProcFunc))
+                & (int)CSharp.DBInterface.Elements.ElementTypes.eDbElement))
             {
                 return null;
             }
@@ -374,7 +374,7 @@ namespace Quavovan.WPF.SQLStudio.Controls
             itemP.Items.Add(itemN);
             menu.Items.Add(itemP);
 
-            _dicTypeToContextMenu[CSharp.DBInterface.Elements.ElementTypes.TableOrViewOrProcFunc] = menu;
+            _dicTypeToContextMenu[CSharp.DBInterface.Elements.ElementTypes.eDbElement] = menu;
             return menu;
         }
 
@@ -480,7 +480,7 @@ namespace Quavovan.WPF.SQLStudio.Controls
                 {
                     if (itemPrnt.Tag is CSharp.DBInterface.Elements.Element
                         && ((CSharp.DBInterface.Elements.Element)itemPrnt.Tag).ElementType
-                            == CSharp.DBInterface.Elements.ElementTypes.Database)
+                            == CSharp.DBInterface.Elements.ElementTypes.eDatabase)
                     {
                         database = (CSharp.DBInterface.Elements.Element)itemPrnt.Tag;
                         break;
