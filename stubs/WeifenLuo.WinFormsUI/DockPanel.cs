@@ -71,7 +71,6 @@ namespace WeifenLuo.WinFormsUI
 
         public event EventHandler ActiveDocumentChanged;
 
-
         public DocumentStyles DocumentStyle { get; set; }
 
         public IDockContent ActiveAutoHideContent { get; set; }
