@@ -80,6 +80,18 @@ namespace SQLStudio.Tests
         }
 
         [Fact]
+        public void PasswordsKeepTheirCaseAndMayHoldADash()
+        {
+            HubThread.Run(() =>
+            {
+                DBServiceManager m = DBServiceManager.Instance;
+                Assert.Contains("mixed", Assert.ThrowsAny<Exception>(() => m.AddByCommand("mysql, 127.0.0.1; demo; mixed; mixed-pw")).Message);
+                Assert.IsType<DBServiceOfMySQL>(m.AddByCommand("mysql, 127.0.0.1; demo; mixed; Mixed-Pw"));
+                m.CloseAll();
+            });
+        }
+
+        [Fact]
         public void UseCommandReportsThroughInfoMessage()
         {
             HubThread.Run(() =>

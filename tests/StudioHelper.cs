@@ -94,15 +94,31 @@ namespace SQLStudio.Tests
         /// </summary>
         public static string Answer(DialogResult button, Action action)
         {
+            return Reply("MessageBox", box => box.DialogResult = button, action);
+        }
+
+        /// <summary>Answers a save dialog that the action opens with the path (Cancel when null); says whether one opened.</summary>
+        public static bool SaveAs(string path, Action action)
+        {
+            return null != Reply("DialogForm", box =>
+            {
+                if (path == null) { box.DialogResult = DialogResult.Cancel; return; }
+                All(box).First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path;
+                ((Button)box.AcceptButton).PerformClick();
+            }, action);
+        }
+
+        static string Reply(string formType, Action<Form> reply, Action action)
+        {
             string text = null;
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains(formType));
                 if (box == null) return;
                 timer.Stop();
                 text = box.Text;
-                box.DialogResult = button;
+                reply(box);
             };
             timer.Start();
             action();

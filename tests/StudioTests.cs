@@ -32,6 +32,11 @@ namespace SQLStudio.Tests
                 s.Panel.Documents.Cast<DockContent>().Single(d => d.TabText == "查询2").DockHandler.Close();
                 s.Click("m_tSBtnNew");
                 Assert.Equal("查询2", ((DockContent)s.ActiveDocument).TabText);
+
+                s.Editor.Focus();
+                s.Click("m_tSBtnClose");
+                Assert.Equal("查询3", ((DockContent)s.ActiveDocument).TabText);
+                Assert.True(s.Editor.Focused);
             }
         }
 
@@ -53,6 +58,15 @@ namespace SQLStudio.Tests
                 Assert.Equal("select 1 + 1", File.ReadAllText(path));
                 Assert.Equal("studio-open.sql", doc.TabText);
                 Assert.False(s.Item<ToolStripButton>("m_tSBtnSave").Enabled);
+
+                string newPath = Path.Combine(Path.GetTempPath(), "studio-new.sql");
+                File.Delete(newPath);
+                s.Click("m_tSBtnNew");
+                s.Editor.Text = "select 2";
+                Assert.True(Studio.SaveAs(newPath, () => s.Click("保存ToolStripMenuItem")));
+                s.Editor.AppendText(" + 2");
+                Assert.False(Studio.SaveAs(null, () => s.Click("保存ToolStripMenuItem")));
+                Assert.Equal("select 2 + 2", File.ReadAllText(newPath));
             }
         }
 
@@ -118,6 +132,9 @@ namespace SQLStudio.Tests
                 s.Editor.Text = "select a,b from t where x=1 and y=2";
                 s.Click("m_tSBtnFormat");
                 Assert.Equal("\nselect a\n\t,b\n\tfrom t\n\twhere x=1\n\t\tand y=2", s.Editor.Text);
+                s.Editor.Text = "select a -- first column\n     , b from t\n";
+                s.Click("m_tSBtnFormat");
+                Assert.Equal("\nselect a -- first column\n\n\t, b\n\tfrom t\n", s.Editor.Text);
 
                 s.Editor.Text = "-- a,b\n";
                 s.Editor.Select(s.Editor.TextLength, 0);

@@ -1,9 +1,10 @@
+using CmdResult = Quavovan.CSharp.DBInterface.Connection.CmdResult;
 using Quavovan.WPF.SQLStudio;
 using Xunit;
 
 namespace SQLStudio.Tests
 {
-    /// <summary>The WPF studio's script splitting, the part of its Execute job that runs without WPF.</summary>
+    /// <summary>The parts of the WPF studio's Execute job that run without WPF: script splitting, built-in commands.</summary>
     public class WpfStudioTests
     {
         [Fact]
@@ -15,6 +16,14 @@ namespace SQLStudio.Tests
                 CmdRunner.SplitSQLScript("select 1\r\n  from t\n-- note\n\nGO\ngo\r\nselect 2\n"));
             Assert.Equal(new[] { "_use mysql, h; db" + nl }, CmdRunner.SplitSQLScript("_use mysql, h; db"));
             Assert.Null(CmdRunner.SplitSQLScript(""));
+        }
+
+        [Fact]
+        public void ABareUseFailsWithItsMessage()
+        {
+            CmdResult result = (CmdResult)typeof(CmdRunner).GetMethod("ExecuteCommand", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(new CmdRunner(), new object[] { "_use" });
+            Assert.False(result.IsSeccess);
+            Assert.Equal("_use 命令要求指定连接字符串", result.Message);
         }
     }
 }

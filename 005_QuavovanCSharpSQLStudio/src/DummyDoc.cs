@@ -207,6 +207,7 @@ namespace Quavovan.CSharp.SQLStudio
 				}
 
 				m_textEditor.SaveFile( FilePath );
+				m_bIsNewFile = false;
 				IsChanged = false;
 			}
 			catch( System.Exception exp )

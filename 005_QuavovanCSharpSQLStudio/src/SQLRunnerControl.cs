@@ -602,8 +602,8 @@ namespace Quavovan.CSharp.SQLStudio
                     // and tabs run after the earlier rules that collapse whitespace, so moving
                     // entries changes the layout of the output.
                     m_listFormatExp.Add("[#]=[ *\\r?\\n *(?<rn>(\\r?\\n *)+)]");
-                    m_listFormatExp.Add(@"[\s{2,}]=[ ]"); 
                     m_listFormatExp.Add("[#]=[(?<zsh>--.*?\\r?\\n)]");
+                    m_listFormatExp.Add(@"[\s{2,}]=[ ]"); 
                     m_listFormatExp.Add("[#]=[(?<xkh>\\((.(?!\\())*?\\))]");
                     m_listFormatExp.Add("[#]=[(?<xkh>\\((.(?!\\())*?\\))]");
                     m_listFormatExp.Add("[#]=[(?<xkh>\\((.(?!\\())*?\\))]");

@@ -236,6 +236,7 @@ namespace Quavovan.WPF.SQLStudio
             cmd = cmd.Substring(4).Trim();
             if (string.IsNullOrEmpty(cmd))
             {
+                rev.IsSeccess = false;
                 rev.Message = "_use 命令要求指定连接字符串";
             }
             else

@@ -697,10 +697,10 @@ namespace Quavovan.WPF.SQLStudio
                     m_listFormatExp = new List<string>();
                     //行去空  
                     m_listFormatExp.Add(@"[#]=[ *\r?\n *(?<rn>(\r?\n *)+)]");
-                    //压缩空格
-                    m_listFormatExp.Add(@"[\s{2,}]=[ ]");
                     //转义行先压
                     m_listFormatExp.Add(@"[#]=[(?<zsh>--.*?\r?\n)]");
+                    //压缩空格
+                    m_listFormatExp.Add(@"[\s{2,}]=[ ]");
                     //花括弧内解套
                     m_listFormatExp.Add(@"[#]=[(?<xkh>\((.(?!\())*?\))]");
                     m_listFormatExp.Add(@"[#]=[(?<xkh>\((.(?!\())*?\))]");

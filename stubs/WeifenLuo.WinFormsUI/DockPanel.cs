@@ -132,9 +132,18 @@ namespace WeifenLuo.WinFormsUI
             TabControl tabs = content.Page == null ? null : content.Page.Parent as TabControl;
             if (tabs != null)
             {
+                // Mono keeps the selected index of a removed rightmost tab and reads it when the
+                // focus moves on: select the tab to its left first.
+                int index = tabs.TabPages.IndexOf(content.Page);
+                if (index == tabs.SelectedIndex && index == tabs.TabCount - 1) tabs.SelectedIndex = index - 1;
                 tabs.TabPages.Remove(content.Page);
-                // Mono selects the next tab without showing its page.
-                if (tabs.SelectedTab != null) tabs.SelectedTab.Show();
+                // Mono selects the next tab without showing its page, and leaves the focus of the
+                // removed page on the tab strip: hand it on to the page shown.
+                if (tabs.SelectedTab != null)
+                {
+                    tabs.SelectedTab.Show();
+                    if (tabs.Focused) tabs.SelectedTab.SelectNextControl(null, true, true, true, false);
+                }
             }
             if (!hide)
             {
@@ -233,6 +242,16 @@ namespace WeifenLuo.WinFormsUI
         protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
         {
             base.SetBoundsCore(x, y, Math.Max(width, 8), Math.Max(height, 8), specified);
+        }
+
+        /// <summary>
+        /// When the window is active again (after a modal box), Mono focuses the child form itself:
+        /// hand the focus on to its first control, as Windows does.
+        /// </summary>
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            SelectNextControl(null, true, true, true, false);
         }
 
         internal void RaiseFormClosing(FormClosingEventArgs e)

@@ -187,7 +187,7 @@ namespace Quavovan.CSharp.DBInterface.Connection
             if (_regexOfCommandConnection == null)
             {
                 _regexOfCommandConnection = new Regex(
-                    @"^\s*(?<dbType>((sqlserver)|(mysql)|(msaccess)))\s*,\s*(?<server>[\w\d-:@#%\\/. _]+)\s*(;\s*(?<initDb>[\w\d_]+)\s*)?(;\s*(?<user>[\w\d_]+)\s*)?(;\s*(?<password>[\w\d_~!@#$%^&*()-+]+)\s*)?$",
+                    @"^\s*(?<dbType>((sqlserver)|(mysql)|(msaccess)))\s*,\s*(?<server>[\w\d-:@#%\\/. _]+)\s*(;\s*(?<initDb>[\w\d_]+)\s*)?(;\s*(?<user>[\w\d_]+)\s*)?(;\s*(?<password>[\w\d_~!@#$%^&*()\-+]+)\s*)?$",
                     RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase);
             }
 
@@ -198,7 +198,7 @@ namespace Quavovan.CSharp.DBInterface.Connection
             string server = match.Groups[2].Value.ToLower();
             string user = match.Groups[3].Value.ToLower();
             string password = match.Groups[4].Value.ToLower();
-            string initDb = match.Groups[5].Value.ToLower();
+            string initDb = match.Groups[5].Value;
 
             switch (typeString)
             {
