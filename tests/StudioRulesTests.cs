@@ -29,6 +29,7 @@ namespace SQLStudio.Tests
             List<string> cmds = (List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "select 1;\r\nselect 2\r\nGO\r\n\r\nselect 'a;b'; select 3\nselect 4;", null });
             Assert.Equal(new[] { "select 1", "select 2", "select 'a;b'; select 3\nselect 4" }, cmds);
             Assert.Equal(new[] { "select name as cargo\nfrom items", "select 2 as ago" }, (List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "select name as cargo\nfrom items\ngo\nselect 2 as ago\ngo\n", null }));
+            Assert.Equal(new[] { "select 1", "select 2" }, (List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "select 1;\r\nGO\r\nselect 2;\r\n  go\r\n", null }));
             Assert.Empty((List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "", null }));
         }
 
