@@ -45,6 +45,9 @@ namespace SQLStudio.Tests
                     CmdResult bad = service.TryExecute("select * from no_such_table");
                     Assert.False(bad.IsSeccess);
                     Assert.Contains("no_such_table", bad.Message);
+                    Assert.Null(service.TryExecute("\r\n\r\n").IsSeccess);
+                    Assert.ThrowsAny<Exception>(() => service.ActiveDatabase = "no_such_db");
+                    Assert.Equal("demo", service.ActiveDatabase);
 
                     Database db = (Database)Element.CreateInstance(ElementTypes.eDatabase, service, null);
                     db.Name = "demo";
@@ -76,6 +79,8 @@ namespace SQLStudio.Tests
                 Assert.Contains("语法不正确", Assert.ThrowsAny<Exception>(() => m.AddByCommand("oracle, host")).Message);
                 Assert.ThrowsAny<Exception>(() => m.AddByCommand("mysql, no-such-host.invalid; demo; studio; studio_pw"));
                 Assert.Contains("studio", Assert.ThrowsAny<Exception>(() => m.AddByCommand("mysql, 127.0.0.1; demo; studio; wrong")).Message);
+                Assert.True(DBServiceManager.Ping(@".\SQLEXPRESS"));
+                Assert.True(DBServiceManager.Ping("(local)"));
             });
         }
 

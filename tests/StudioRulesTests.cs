@@ -30,6 +30,7 @@ namespace SQLStudio.Tests
             Assert.Equal(new[] { "select 1", "select 2", "select 'a;b'; select 3\nselect 4" }, cmds);
             Assert.Equal(new[] { "select name as cargo\nfrom items", "select 2 as ago" }, (List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "select name as cargo\nfrom items\ngo\nselect 2 as ago\ngo\n", null }));
             Assert.Equal(new[] { "select 1", "select 2" }, (List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "select 1;\r\nGO\r\nselect 2;\r\n  go\r\n", null }));
+            Assert.Equal(new[] { "select 1", "select 2" }, (List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "select 1;\rselect 2;\r", null }));
             Assert.Empty((List<string>)s_engine.GetMethod("SplitSQLScript").Invoke(null, new object[] { "", null }));
         }
 
@@ -91,6 +92,10 @@ namespace SQLStudio.Tests
                 Assert.Equal("输出0-5", page.TabText);
                 page.SetOutput(0, "", table);
                 Assert.Equal("输出", page.TabText);
+                page.Show();
+                page.SetOutput(30, "update t", new DataTable());
+                Assert.Equal("0 records = update t", page.Text);
+                Assert.True(grid.Visible);
             }
         }
     }

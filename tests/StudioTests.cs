@@ -96,6 +96,8 @@ namespace SQLStudio.Tests
                 FormClosingEventArgs closing = new FormClosingEventArgs(CloseReason.UserClosing, false);
                 Studio.Answer(DialogResult.Cancel, () => s.Control.OnWindowClosing(closing));
                 Assert.True(closing.Cancel);
+                Studio.Answer(DialogResult.Yes, () => Studio.SaveAs(null, () => s.Click("m_tSBtnClose")));
+                Assert.Equal(new[] { "查询1 *" }, s.Panel.Documents.Cast<DockContent>().Select(d => d.TabText));
             }
         }
 
@@ -110,6 +112,7 @@ namespace SQLStudio.Tests
                 Assert.Contains(m, x => x.StartsWith("2|执行成功"));
                 Assert.Contains(m, x => x.StartsWith("4|执行成功 1行受影响"));
                 Assert.Contains("|关于SQL Studio", m);
+                Assert.True(Array.FindIndex(m, x => x.StartsWith("5|")) < Array.IndexOf(m, "|关于SQL Studio"));
                 Assert.Contains("7|(尚未实现)", m);
                 Assert.Contains("8|未能识别的命令：_what", m);
                 Assert.Contains(m, x => x.StartsWith("9|") && x.Contains("nowhere"));
@@ -122,6 +125,15 @@ namespace SQLStudio.Tests
                 s.Item<ToolStripComboBox>("m_tSCBoxConnections").SelectedIndex = -1;
                 s.Run("select 1");
                 Assert.StartsWith("1|未指定数据库连接; ", s.Messages[0]);
+
+                s.Editor.Text = Studio.Use + "\nselect sleep(1);";
+                s.Click("m_tSMItemRun");
+                Studio.Answer(DialogResult.No, () => s.Click("m_tSMenuItemCloseAll"));
+                Assert.Empty(s.Panel.Documents);
+                Studio.Pump(() => s.Item<ToolStripButton>("m_tSBtnRunSQL").Enabled, 20000);
+                s.Click("m_tSBtnNew");
+                s.Run("select 1;");
+                Assert.StartsWith("1|执行成功", s.Messages[0]);
             }
         }
         [Fact]

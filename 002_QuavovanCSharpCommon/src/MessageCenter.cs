@@ -206,7 +206,8 @@ namespace Quavovan.CSharp.Common
                 List<Handler> handlers = null;
                 if (_dicMsgToHandler.TryGetValue(message.ToLower(), out handlers))
                 {
-                    foreach (var it in handlers)
+                    // A copy is walked, so a handler may register another handler for this message.
+                    foreach (var it in handlers.ToArray())
                     {
                         try
                         {

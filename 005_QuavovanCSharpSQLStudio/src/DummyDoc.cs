@@ -238,8 +238,9 @@ namespace Quavovan.CSharp.SQLStudio
 
 				if( result == System.Windows.Forms.DialogResult.Yes )
 				{
-					// A failed save only shows a message box and does not cancel the close.
+					// A failed or cancelled save leaves the document changed and cancels the close.
 					Save();
+					if( m_bChanged ) e.Cancel = true;
 				}
 				else if( result == System.Windows.Forms.DialogResult.Cancel )
 				{
@@ -272,16 +273,22 @@ namespace Quavovan.CSharp.SQLStudio
 			// While loading, text-change events from the editor must not mark the document as
 			// changed, so the flag has to wrap the whole load.
 			m_bIsLoading = true;
-			if( !IsNewFile )
+			try
 			{
-                m_textEditor.LoadFile( this.FilePath );
+				if( !IsNewFile )
+				{
+					m_textEditor.LoadFile( this.FilePath );
+				}
+				else
+				{
+					m_textEditor.Text = "\n";
+				}
+				this.TabText = this.FileName;
 			}
-			else
+			finally
 			{
-                m_textEditor.Text = "\n";
+				m_bIsLoading = false;
 			}
-			this.TabText = this.FileName;
-			m_bIsLoading = false;
 		}
 
 		private void DummyDoc_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)

@@ -325,7 +325,7 @@ namespace Quavovan.CSharp.SQLStudio
 			{
 				if ((g==null) || (f==null))
 					throw new ArgumentNullException();
-				if (nCount <= 0)
+				if (nCount < 0)
 					throw new ArgumentException();
 
 				m_f = f;

@@ -413,13 +413,17 @@ namespace Quavovan.CSharp.SQLStudio
         void m_bkWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             m_tSBtnRunSQL.Enabled = true;
-            // This assumes a document is active when the run finishes.
-            this.DocumentManager.ActiveDocument.Focus();
+            // All documents may have been closed while the script ran.
+            if (this.DocumentManager.ActiveDocument != null)
+                this.DocumentManager.ActiveDocument.Focus();
             // The timer hides the status strip after 3000 ms. Its tick checks the Run button so
             // that the strip stays visible if a new run has started.
             m_timer.Start();
             m_tSSLabelInfo.Text = "执行完毕。";
 
+            // An exception that ended the work early is shown before the summary.
+            if (e.Error != null)
+                OutputText(0, string.Empty, e.Error.Message, DummyOutputText.InfoType.eError);
             OutputText();
             OutputText(m_resultOfRun.ToString());
 
@@ -514,10 +518,22 @@ namespace Quavovan.CSharp.SQLStudio
         }
         public void OutputText(int nIndex, string cmd, string msg, DummyOutputText.InfoType eType)
         {
+            // Calls from the worker thread (server info messages, _about) are handed to the UI
+            // thread.
+            if (InvokeRequired)
+            {
+                Invoke(new Action<int, string, string, DummyOutputText.InfoType>(OutputText), nIndex, cmd, msg, eType);
+                return;
+            }
             m_pageText.Output(nIndex, cmd, msg, eType);
         }
         public void OutputText(int nIndex, string cmd, string msg)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<int, string, string>(OutputText), nIndex, cmd, msg);
+                return;
+            }
             m_pageText.Output(nIndex, cmd, msg);
         }
         #endregion

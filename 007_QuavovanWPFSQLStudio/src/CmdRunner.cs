@@ -23,7 +23,7 @@ namespace Quavovan.WPF.SQLStudio
 
         /// <summary>
         /// Splits at lines that are exactly "go" in any case, after trimming. Lines starting with
-        /// "--" and blank lines are dropped. Null or empty input returns null, not an empty list.
+        /// "--" and blank or whitespace-only lines are dropped. Null or empty input returns null, not an empty list.
         /// </summary>
         public static List<string> SplitSQLScript(string script)
         {
@@ -37,7 +37,7 @@ namespace Quavovan.WPF.SQLStudio
             foreach(string l in lines)
             {
                 string line = l.Trim();
-                if (line.StartsWith("--"))
+                if (line.Length == 0 || line.StartsWith("--"))
                 {
                     continue;
                 }
@@ -243,9 +243,10 @@ namespace Quavovan.WPF.SQLStudio
             {
                 try
                 {
-                    // The switch itself happens in the message handler. The cached service in this
-                    // run stays unchanged.
+                    // The switch itself happens in the message handler, which reports how the
+                    // connection went. The cached service in this run stays unchanged.
                     MessageCenter.Instance.Invoke("global.command._use", cmd);
+                    rev.IsSeccess = true;
                 }
                 catch (Exception ex)
                 {

@@ -503,15 +503,15 @@ namespace Quavovan.WPF.SQLStudio
             try
             {
                 string text = string.Empty;
-                // Formats are tried in a fixed order: ANSI text, then Unicode, then any text.
+                // Formats are tried in a fixed order: Unicode text, then ANSI, then any text.
                 // Clipboard access can throw, so failures are shown rather than passed on.
-                if (System.Windows.Clipboard.ContainsText(TextDataFormat.Text))
-                {
-                    text = System.Windows.Clipboard.GetText(TextDataFormat.Text);
-                }
-                else if (System.Windows.Clipboard.ContainsText(TextDataFormat.UnicodeText))
+                if (System.Windows.Clipboard.ContainsText(TextDataFormat.UnicodeText))
                 {
                     text = System.Windows.Clipboard.GetText(TextDataFormat.UnicodeText);
+                }
+                else if (System.Windows.Clipboard.ContainsText(TextDataFormat.Text))
+                {
+                    text = System.Windows.Clipboard.GetText(TextDataFormat.Text);
                 }
                 else if (System.Windows.Clipboard.ContainsText())
                 {
@@ -761,9 +761,9 @@ namespace Quavovan.WPF.SQLStudio
             }
             catch (Exception ex)
             {
-                // On failure the exception text is returned as the result, and the format button
-                // puts that text into the editor in place of the script.
-                return ex.ToString();
+                // On failure the error is shown and the script is returned unchanged.
+                MessageBox.Show(ex.Message, "格式化", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return input;
             }
         }
         #endregion

@@ -209,13 +209,12 @@ namespace Quavovan.CSharp.DBInterface.Connection
 			string dbName = string.Empty;
 			
 			int n1 = tableName.IndexOf('.');
-			if (n1 > 0)
+			if (n1 > 0 && n1 != tableName.LastIndexOf('.'))
 			{
-				// "sales.dbo.orders" gives dbName "[sales].." and tableNameForSql "orders". Any
-				// "]" in the database name is doubled.
+				// "sales.dbo.orders" gives dbName "[sales].." and object_id gets the whole name, so
+				// it resolves in that database; "dbo.orders" has no database part. Any "]" in the
+				// database name is doubled.
 				dbName = "[" + tableName.Substring(0, n1).Trim('[', ']').Replace("]", "]]") + "]..";
-				n1 = tableName.LastIndexOf('.');
-				tableNameForSql = tableName.Substring(n1 + 1);
 			}
 
 			//不使用"如果对象存在"语句。SQL SERVER 2000不支持，可能没有Information_Schema库/架构。

@@ -50,9 +50,8 @@ namespace Quavovan.CSharp.DBInterface.Connection
             // 清除空白
             if (string.IsNullOrEmpty(cmd))
                 return result;
-            // Only spaces, tabs and line feeds are trimmed; carriage returns and other white space
-            // stay.
-            cmd = cmd.Trim(new char[] { ' ', '\t', '\t', '\n' });
+            // Spaces, tabs, carriage returns and line feeds are trimmed; other white space stays.
+            cmd = cmd.Trim(new char[] { ' ', '\t', '\r', '\n' });
 
             // 清除空语句
             if (string.IsNullOrEmpty(cmd))
@@ -137,10 +136,20 @@ namespace Quavovan.CSharp.DBInterface.Connection
                 // call ChangeDatabase.
                 if (!_activeDatabase.Equals(value, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    // The cached name is updated before the switch, so if ChangeDatabase throws
-                    // the cache already shows the new name.
+                    // The cached name is updated before the switch, so handlers of the server's
+                    // database-changed message see it; if ChangeDatabase throws, the old name is
+                    // put back.
+                    string oldDatabase = _activeDatabase;
                     _activeDatabase = value;
-                    ChangeDatabase(value);
+                    try
+                    {
+                        ChangeDatabase(value);
+                    }
+                    catch
+                    {
+                        _activeDatabase = oldDatabase;
+                        throw;
+                    }
                 }
             }
         }

@@ -163,13 +163,17 @@ namespace Quavovan.CSharp.DBInterface.Connection
             int n = server.IndexOf('\\');
             // Requiring n>0 keeps the whole string when it starts with a separator.
             if (n>0) server = server.Substring(0, n);
+            // "." and "(local)" are SQL Server's names for this machine.
+            if (server == "." || server.Equals("(local)", StringComparison.OrdinalIgnoreCase)) server = "localhost";
 
-            Ping ping = new Ping();
-            // PING_TIME is converted from seconds to milliseconds, so 2 becomes 2000.
-            PingReply reply = ping.Send(server, (int)PING_TIME * 1000); //s -> ms
+            using (Ping ping = new Ping())
+            {
+                // PING_TIME is converted from seconds to milliseconds, so 2 becomes 2000.
+                PingReply reply = ping.Send(server, (int)PING_TIME * 1000); //s -> ms
 
-            // Any status other than Success, including TimedOut, counts as unreachable.
-            return (reply.Status == IPStatus.Success);
+                // Any status other than Success, including TimedOut, counts as unreachable.
+                return (reply.Status == IPStatus.Success);
+            }
         }
 
         /// <summary>
@@ -207,7 +211,7 @@ namespace Quavovan.CSharp.DBInterface.Connection
                 case "mysql":
                     return Add(DbTypes.MySQL, server, password, initDb, user);
                 case "msaccess":
-                    return Add(DbTypes.MSAccess, server, string.Empty, user, string.Empty);
+                    return Add(DbTypes.MSAccess, server, string.Empty, match.Groups[3].Value, string.Empty);
             }
 
             throw new Exception("未能识别的连接类型：" + typeString);
@@ -288,15 +292,18 @@ namespace Quavovan.CSharp.DBInterface.Connection
         {
             if (service != null)
             {
-                if (!_dicServerToDBService.ContainsKey(service.Key))
+                lock (_locker)
                 {
-                    _dicServerToDBService[service.Key] = service;
-                    if (DBServiceAdded != null) DBServiceAdded(this, new DBServiceEventArgs(service));
-                }
-                else
-                {
-                    service.Dispose();
-                    service = _dicServerToDBService[service.Key];
+                    if (!_dicServerToDBService.ContainsKey(service.Key))
+                    {
+                        _dicServerToDBService[service.Key] = service;
+                        if (DBServiceAdded != null) DBServiceAdded(this, new DBServiceEventArgs(service));
+                    }
+                    else
+                    {
+                        service.Dispose();
+                        service = _dicServerToDBService[service.Key];
+                    }
                 }
             }
         }

@@ -35,12 +35,13 @@ namespace Quavovan.CSharp.DBInterface.Elements
                 && result.IsSeccess.Value)
             {
                 // The drop guard runs before the body so the script can be rerun; each batch ends
-                // with go.
+                // with go. The name is bracketed, and quoted again inside the object_id literal.
+                string quotedName = "[" + (this.Name ?? string.Empty).Replace("]", "]]") + "]";
                 scriptBuilder.AppendFormat("\r\nif exists (select 1\r\n"
                     + "          from sysobjects\r\n"
-                    + "          where  id = object_id('{0}')\r\n"
+                    + "          where  id = object_id(N'{0}')\r\n"
                     + "          and type in ('P','PC'))\r\n"
-                    + "   drop procedure {0}\r\ngo", this.Name);
+                    + "   drop procedure {1}\r\ngo", quotedName.Replace("'", "''"), quotedName);
                 scriptBuilder.AppendLine();
                 // 合成脚本
                 System.Data.DataTable table = result.Data.Tables[0];

@@ -320,9 +320,9 @@ namespace Quavovan.CSharp.SQLStudio.Connection
                 strBuilder.ConnectTimeout   = 3;
 
                 SqlConnection conn = new SqlConnection( strBuilder.ConnectionString );
-                conn.Open();
-
+                // Assigned before Open, so a failed Open is disposed in the catch block.
                 dbConn = conn;
+                conn.Open();
             }
             catch( Exception exp )
             {
@@ -342,7 +342,7 @@ namespace Quavovan.CSharp.SQLStudio.Connection
                 MySqlConnectionStringBuilder strBuilder = new MySqlConnectionStringBuilder();
                 // Set before the server and login fields; this value is the connection timeout in
                 // seconds.
-                strBuilder.ConnectionTimeout = 3000;
+                strBuilder.ConnectionTimeout = 3;
                 strBuilder.Server           = server;
                 strBuilder.UserID           = user;
                 strBuilder.Password         = pass;

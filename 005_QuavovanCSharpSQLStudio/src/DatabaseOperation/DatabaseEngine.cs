@@ -118,7 +118,7 @@ namespace Quavovan.CSharp.SQLStudio.DatabaseOperation
         /// the end may be a line break or the end of the text. A "go" or ";" that is not at a line
         /// end does not split.
         /// </summary>
-        private static readonly Regex DEFAULT_SPLIT_REGEX = new Regex(@"(\s*^\s*go\s*(\r\n|$|\r|\n))|(;\s*(\r\n|$|\r|\n))", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+        private static readonly Regex DEFAULT_SPLIT_REGEX = new Regex(@"(\s*^\s*go\s*(?:\r\n|$|\r|\n))|(;\s*(?:\r\n|$|\r|\n))", RegexOptions.Multiline | RegexOptions.IgnoreCase);
 
         #region 方法：SplitSQLScript 将SQL脚本分割成SQL语句的集合
 

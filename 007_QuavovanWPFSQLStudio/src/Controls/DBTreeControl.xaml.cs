@@ -506,9 +506,10 @@ namespace Quavovan.WPF.SQLStudio.Controls
             // Only menu items tagged with an int are commands; the parent "生成脚本" item has no tag.
             if (menuSrc == null || !(menuSrc.Tag is int)) return;
 
-            // The menu is shared, so the target object is taken from the tree selection and not
-            // from the menu.
-            TreeViewItem itemTv = this._treeViewMain.SelectedItem as TreeViewItem;
+            // The menu is shared, so the target object is the tree item it was opened on; a
+            // right-click does not select that item.
+            ContextMenu menu = ((MenuItem)menuSrc.Parent).Parent as ContextMenu;
+            TreeViewItem itemTv = (menu == null ? null : menu.PlacementTarget) as TreeViewItem;
             if (itemTv == null) return;
 
             CSharp.DBInterface.Elements.Element ele = itemTv.Tag as CSharp.DBInterface.Elements.Element;
