@@ -23,7 +23,7 @@ namespace Quavovan.WPF.SQLStudio
 
         /// <summary>
         /// Splits at lines that are exactly "go" in any case, after trimming. Lines starting with
-        /// "--" and blank or whitespace-only lines are dropped. Null or empty input returns null, not an empty list.
+        /// "--" and blank lines are dropped. Null or empty input returns null, not an empty list.
         /// </summary>
         public static List<string> SplitSQLScript(string script)
         {

@@ -205,7 +205,6 @@ namespace Quavovan.CSharp.DBInterface.Connection
 			 * select name from master..syscolumns where id=object_id('table')
 			 * select name from master..syscolumns where id=object_id('大学.大.表')
 			 */
-			string tableNameForSql = tableName;
 			string dbName = string.Empty;
 			
 			int n1 = tableName.IndexOf('.');
@@ -220,7 +219,7 @@ namespace Quavovan.CSharp.DBInterface.Connection
 			//不使用"如果对象存在"语句。SQL SERVER 2000不支持，可能没有Information_Schema库/架构。
 			string sql = string.Format("select name from {0}syscolumns where id=object_id(@tableName)", dbName);
 
-			DataTable dt2 =  ExcuteDataTable(sql, new SqlParameter("@tableName", tableNameForSql));
+			DataTable dt2 =  ExcuteDataTable(sql, new SqlParameter("@tableName", tableName));
 			// No rows means object_id matched no object.
 			if (dt2.Rows.Count == 0) throw new Exception("不存在表'" + tableName + "'！");
 
